@@ -5,6 +5,7 @@ using MsmsImportExport;
 namespace LanveLor {
     public class PeaksPepXmlReader {
         readonly IPepXmlQueryTitleReader titleReader;
+        readonly ICreatePeptideSearchHits searchHitCreator;
 
         /// <summary>
         /// Title lookup goes through MGF files, which the user is asked to locate via the invoker.
@@ -17,11 +18,17 @@ namespace LanveLor {
             this.titleReader = titleReader;
         }
 
+        public PeaksPepXmlReader(ICreatePeptideSearchHits searchHitCreator) {
+            this.searchHitCreator = searchHitCreator;
+        }
+
         public IEnumerable<TitledPeptideSearchHit> ReadHits(TextReader reader) {
             // The array lists the score field names PepXmlReader may take as a hit's score; a name
             // missing here is not picked up as a score.
-            var t = new PepXmlReader(reader, new[] { "PeaksDenovoScore", "PeaksScore", "xcorr", "Score (%)", "-10lgP" },
-                titleReader);
+            var scoreNames = new[] { "PeaksDenovoScore", "PeaksScore", "xcorr", "Score (%)", "-10lgP" };
+            var t = searchHitCreator != null
+                ? new PepXmlReader(reader, scoreNames, searchHitCreator)
+                : new PepXmlReader(reader, scoreNames, titleReader);
             return t.ReadHits();
         }
     }
