@@ -26,10 +26,10 @@ namespace LanveLor {
             // The array lists the score field names PepXmlReader may take as a hit's score; a name
             // missing here is not picked up as a score.
             var scoreNames = new[] { "PeaksDenovoScore", "PeaksScore", "xcorr", "Score (%)", "-10lgP" };
-            var t = searchHitCreator != null
+            var pepXmlReader = searchHitCreator != null
                 ? new PepXmlReader(reader, scoreNames, searchHitCreator)
                 : new PepXmlReader(reader, scoreNames, titleReader);
-            return t.ReadHits();
+            return pepXmlReader.ReadHits();
         }
     }
 }
