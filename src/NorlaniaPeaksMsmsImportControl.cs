@@ -33,7 +33,7 @@ namespace LanveLor
 
             // A cancelled dialog yields null rather than an empty sequence, so callers must handle
             // null.
-            if (fileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return null;
+            if (fileDialog.ShowDialog() != DialogResult.OK) return null;
 
             return new HitsImporter(pepXmlReader).Import(fileDialog.FileNames);
         }
