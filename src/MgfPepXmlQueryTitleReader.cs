@@ -59,9 +59,7 @@ namespace LanveLor
             // An entry must match scan and charge exactly and lie within 0.001 m/z of the
             // precursor, which is computed from the neutral mass at the assumed charge.
             return mgfHeaders.Entries.Where(mgf => mgf.ScanNumber == startScan && mgf.Charge == assumedCharge).
-                ToList().
                 Where(mgf => Math.Abs(mgf.Mz - precursor.MZ) < 0.001).
-                ToList().
                 Select(mgf => mgf.SequestConventionTitle);
         }
     }
